@@ -13,6 +13,8 @@ namespace Obvotia.Tests
     // Application.StartupPath, which under dotnet test is the test host's folder, not this one.
     public abstract class ProgramTest
     {
+        // Where stubs/start-hosts.sh keeps the files of the FTP host and the update host.
+        protected const string hosts = "/tmp/obvotia/";
         protected readonly string save = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
 
         protected ProgramTest()
@@ -24,6 +26,21 @@ namespace Obvotia.Tests
             foreach (string file in new[] { "settings.xml", "includes/uploading.ico", "includes/testUpload.ico", "includes/notif2.wav" })
                 if (!File.Exists(Path.Combine(Application.StartupPath, file)))
                     File.Copy(Path.Combine(output, file), Path.Combine(Application.StartupPath, file));
+        }
+
+        // The FTP logins that stubs/start-hosts.sh sets up; a custom server's links under example.org/i/.
+        protected static void useHost(bool isFtpDefault, bool accountEnabled)
+        {
+            Settings s = Settings.Default;
+            s.isFtpDefault = isFtpDefault;
+            s.accountEnabled = accountEnabled;
+            s.ftpCustomAddress = "ftp://localhost";
+            s.ftpCustomUser = s.ftpAccountUser = "account";
+            s.ftpCustomPass = s.ftpAccountPass = "secret";
+            s.ftpCustomWebsite = "example.org/i/";
+            s.ftpUsername = "exampleuser";
+            s.imgurUpload = s.openBrowser = false;
+            s.copyLink = true;
         }
 
         protected string makeFile(string name)
