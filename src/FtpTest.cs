@@ -54,8 +54,9 @@ namespace Obvotia {
 			Properties.Settings.Default.ftpCustomAddress = ftpAddress;
 			Properties.Settings.Default.ftpCustomUser = username;
 			Properties.Settings.Default.ftpCustomPass = password;
+			Properties.Settings.Default.isFtpDefault = ftpdefault;
 
-			// Without Save the four values last only for this run.
+			// Without Save these values last only for this run.
 			Properties.Settings.Default.Save();
 		}
 

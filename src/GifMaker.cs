@@ -32,13 +32,19 @@ namespace Obvotia {
 			makeGif();
 		}
 
-		public static void upload() {
+		// The save folder in the user's Documents, which holds gifFolder and the GIFs made from it.
+		public static string getSaveFolder() {
+			return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "iimgerSave");
+		}
 
+		// Sends test.gif to the FTP host like a capture, with its link and balloon.
+		public static void upload() {
+			Upload.captureDualScreen(Path.Combine(getSaveFolder(), "test.gif"), Upload.getNotify());
 		}
 
 		public static void testGif() {
-			string[] filePaths = Directory.GetFiles(@"C:\Users\exampleuser\Documents\iimgerSave\gifFolder", "*.png");
-			string animatedGIF = @"C:\Users\exampleuser\Documents\iimgerSave\imgtest.gif";
+			string[] filePaths = Directory.GetFiles(Path.Combine(getSaveFolder(), "gifFolder"), "*.png");
+			string animatedGIF = Path.Combine(getSaveFolder(), "imgtest.gif");
 
 			AnimatedGifEncoder e = new AnimatedGifEncoder();
 			e.Start(animatedGIF);
@@ -52,8 +58,8 @@ namespace Obvotia {
 		}
 
 		public static void makeGif() {
-			string imageDirectory = "C:\\Users\\" + Environment.UserName + "\\Documents\\iimgerSave\\gifFolder\\";
-			string animatedGIF = "C:\\Users\\" + Environment.UserName + "\\Documents\\iimgerSave\\test.gif";
+			string imageDirectory = Path.Combine(getSaveFolder(), "gifFolder");
+			string animatedGIF = Path.Combine(getSaveFolder(), "test.gif");
 
 			string[] sImageFiles = Directory.GetFiles(imageDirectory, "*.jpg");
 
@@ -65,15 +71,15 @@ namespace Obvotia {
 			BinaryWriter tw = new BinaryWriter(
 				new FileStream(animatedGIF, FileMode.Create));
 
-			// The first image supplies only the 13 header bytes written next. Its own frame is
-			// never written. At least one .jpg must exist, or index 0 throws.
+			// The first image also supplies the 13 header bytes written next. At least one .jpg
+			// must exist, or index 0 throws.
 			Image.FromFile(sImageFiles[0]).Save(tm, ImageFormat.Gif);
 			Byte[] b = tm.ToArray();
 			b[0x0A] &= 0x78;
 			tw.Write(b, 0, 13);
 			tw.Write(GifAnimation);
 
-			for (int i = 1; i < sImageFiles.Length - 1; i++) {
+			for (int i = 0; i < sImageFiles.Length; i++) {
 				// A file that fails to load or encode is skipped, and b keeps the previous frame's
 				// bytes.
 				try {

@@ -283,6 +283,17 @@ namespace Obvotia
             return temp;
         }
 
+        //The tray icon that the start hands on, for uploads that are given none, such as a GIF.
+        public static void setNotify(NotifyIcon icon)
+        {
+            notify = icon;
+        }
+
+        public static NotifyIcon getNotify()
+        {
+            return notify;
+        }
+
 
 
 

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Windows.Forms;
+using Obvotia.Properties;
 using Xunit;
 
 namespace Obvotia.Tests
@@ -14,6 +15,22 @@ namespace Obvotia.Tests
             Assert.Equal(File.ReadAllBytes(Path.Combine(Application.StartupPath, "includes/testUpload.ico")), File.ReadAllBytes(hosts + "account/testUpload.ico"));
 
             Assert.False(FtpTest.test("ftp://localhost", "account", "wrong", "example.org/i/"));
+        }
+
+        [Fact]
+        public void saveSendsTheNextUploadToTheCustomServerUntilSetDefault()
+        {
+            useHost(true, false);
+            Settings.Default.ftpCustomAddress = Settings.Default.ftpCustomUser = Settings.Default.ftpCustomPass = Settings.Default.ftpCustomWebsite = "";
+            FtpTest.save("ftp://localhost", "account", "secret", "example.org/i/", false);
+            Upload.uploadImage(makeFile("picture.png"), new NotifyIcon(), new ProgressBar());
+
+            string name = Upload.getFileName() + ".png";
+            Assert.True(File.Exists(hosts + "account/" + name));
+            Assert.Equal("http://example.org/i/" + name, Clipboard.GetText());
+
+            FtpTest.setDefault();
+            Assert.True(Settings.Default.isFtpDefault);
         }
     }
 }

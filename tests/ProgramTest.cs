@@ -19,6 +19,8 @@ namespace Obvotia.Tests
 
         protected ProgramTest()
         {
+            // Each test starts from the shipped defaults, whatever FtpTest.save stored before.
+            Settings.Default.Reset();
             Directory.CreateDirectory(save);
             Settings.Default.saveFileLocation = save;
             string output = AppDomain.CurrentDomain.BaseDirectory;
