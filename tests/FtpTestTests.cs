@@ -20,8 +20,6 @@ namespace Obvotia.Tests
         [Fact]
         public void saveSendsTheNextUploadToTheCustomServerUntilSetDefault()
         {
-            useHost(true, false);
-            Settings.Default.ftpCustomAddress = Settings.Default.ftpCustomUser = Settings.Default.ftpCustomPass = Settings.Default.ftpCustomWebsite = "";
             FtpTest.save("ftp://localhost", "account", "secret", "example.org/i/", false);
             Upload.uploadImage(makeFile("picture.png"), new NotifyIcon(), new ProgressBar());
 

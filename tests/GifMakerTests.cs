@@ -45,7 +45,6 @@ namespace Obvotia.Tests
         [Fact]
         public void makeGifWritesEveryJpgAsAFrameAndUploadsTheGif()
         {
-            useHost(true, false);
             Upload.setNotify(new NotifyIcon());
             makeFrames(".jpg", ImageFormat.Jpeg);
             GifMaker.makeGif();

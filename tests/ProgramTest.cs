@@ -30,7 +30,8 @@ namespace Obvotia.Tests
                     File.Copy(Path.Combine(output, file), Path.Combine(Application.StartupPath, file));
         }
 
-        // The FTP logins that stubs/start-hosts.sh sets up; a custom server's links under example.org/i/.
+        // The FTP logins that stubs/start-hosts.sh sets up, beside the defaults of the default host;
+        // a custom server's links under example.org/i/.
         protected static void useHost(bool isFtpDefault, bool accountEnabled)
         {
             Settings s = Settings.Default;
@@ -41,8 +42,6 @@ namespace Obvotia.Tests
             s.ftpCustomPass = s.ftpAccountPass = "secret";
             s.ftpCustomWebsite = "example.org/i/";
             s.ftpUsername = "exampleuser";
-            s.imgurUpload = s.openBrowser = false;
-            s.copyLink = true;
         }
 
         protected string makeFile(string name)

@@ -58,7 +58,6 @@ namespace Obvotia.Tests
         [Fact]
         public void captureDualScreenSendsTheCaptureAndCopiesItsLink()
         {
-            useHost(true, false);
             string file = makeFile("capture.png");
             Upload.captureDualScreen(file, new NotifyIcon());
 
@@ -70,7 +69,6 @@ namespace Obvotia.Tests
         [Fact]
         public void imgurUploadCopiesTheLinkOfTheSecondCopy()
         {
-            useHost(true, false);
             Settings.Default.imgurUpload = true;
             Settings.Default.imgurAddress = "http://localhost:8300/3/image";
             string file = makeFile("picture.png");
