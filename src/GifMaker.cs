@@ -37,13 +37,18 @@ namespace Obvotia {
 			return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "iimgerSave");
 		}
 
+		// The folder of the frames that the GIFs are made from.
+		public static string getGifFolder() {
+			return Path.Combine(getSaveFolder(), "gifFolder");
+		}
+
 		// Sends test.gif to the FTP host like a capture, with its link and balloon.
 		public static void upload() {
 			Upload.captureDualScreen(Path.Combine(getSaveFolder(), "test.gif"), Upload.getNotify());
 		}
 
 		public static void testGif() {
-			string[] filePaths = Directory.GetFiles(Path.Combine(getSaveFolder(), "gifFolder"), "*.png");
+			string[] filePaths = Directory.GetFiles(getGifFolder(), "*.png");
 			string animatedGIF = Path.Combine(getSaveFolder(), "imgtest.gif");
 
 			AnimatedGifEncoder e = new AnimatedGifEncoder();
@@ -58,7 +63,7 @@ namespace Obvotia {
 		}
 
 		public static void makeGif() {
-			string imageDirectory = Path.Combine(getSaveFolder(), "gifFolder");
+			string imageDirectory = getGifFolder();
 			string animatedGIF = Path.Combine(getSaveFolder(), "test.gif");
 
 			string[] sImageFiles = Directory.GetFiles(imageDirectory, "*.jpg");

@@ -81,7 +81,7 @@ namespace Obvotia
 
                 if (GifMaker.getGif())
                 {
-                    string frames = Path.Combine(GifMaker.getSaveFolder(), "gifFolder");
+                    string frames = GifMaker.getGifFolder();
                     Directory.CreateDirectory(frames);
                     shot.Save(Path.Combine(frames, DateTime.Now.ToString("yyyyMMddHHmmssfff") + ".jpg"), ImageFormat.Jpeg);
                 }

@@ -10,7 +10,7 @@ namespace Obvotia.Tests
 {
     public class GifMakerTests : ProgramTest
     {
-        private readonly string frames = Path.Combine(GifMaker.getSaveFolder(), "gifFolder");
+        private readonly string frames = GifMaker.getGifFolder();
 
         public GifMakerTests()
         {
