@@ -12,7 +12,7 @@ namespace Obvotia {
     class CheckUpdate {
         private static string downloadUrl = "";
         private static Version newVersion = null;
-        private static string xmlUrl = "http://updates.example/update/update.xml";
+        private static string xmlUrl = "https://updates.example/update/update.xml";
         private static XmlTextReader reader = null;
 
         public static void checkUpdate() {
@@ -88,8 +88,8 @@ namespace Obvotia {
                 string updateName = location + "\\includes\\updateUpdater.exe";
                 using (WebClient client = new WebClient())
                 {
-                    client.DownloadFile("http://updates.example/update/iimger.exe", iimgerName);
-                    client.DownloadFile("http://updates.example/update/Update.exe", updateName);
+                    client.DownloadFile("https://updates.example/update/iimger.exe", iimgerName);
+                    client.DownloadFile("https://updates.example/update/Update.exe", updateName);
 
                     listBox1.Items.Add("Storing new version of iimger.exe: DONE.");
                     listBox1.Items.Add("Storing new version of Update.exe: DONE.");
