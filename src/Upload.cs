@@ -234,7 +234,9 @@ namespace Obvotia
                 {
                     if (Properties.Settings.Default.openBrowser)
                     {
-                        if (Properties.Settings.Default.accountEnabled)
+                        if (!Properties.Settings.Default.isFtpDefault)
+                            System.Diagnostics.Process.Start("http://" + ftpWebsite + temp + fileExt);
+                        else if (Properties.Settings.Default.accountEnabled)
                             System.Diagnostics.Process.Start("http://i.imagehost.example/" + Properties.Settings.Default.ftpUsername + "/" + temp + fileExt);
                         else
                             System.Diagnostics.Process.Start("http://u.imagehost.example/" + temp + fileExt);
@@ -252,11 +254,11 @@ namespace Obvotia
 
 
 
-                // With a custom FTP server this always puts the custom link on the clipboard, even
-                // when copyLink is off, and it replaces any link copied above. ftpWebsite is
-                // joined straight to the name, so it must end with a slash, as in "example.org/i/"
-                // giving "example.org/i/0123456789012345.png".
-                if (!Properties.Settings.Default.isFtpDefault)
+                // With a custom FTP server and copyLink on, this puts the custom link on the
+                // clipboard, replacing any link copied above. ftpWebsite is joined straight to the
+                // name, so it must end with a slash, as in "example.org/i/" giving
+                // "example.org/i/0123456789012345.png".
+                if (!Properties.Settings.Default.isFtpDefault && Properties.Settings.Default.copyLink)
                     Clipboard.SetText("http://" + ftpWebsite + temp + fileExt);
 
                 // In this method the sound always plays. captureDualScreen plays it only when
@@ -389,7 +391,9 @@ namespace Obvotia
                 {
                     if (Properties.Settings.Default.openBrowser)
                     {
-                        if (Properties.Settings.Default.accountEnabled)
+                        if (!Properties.Settings.Default.isFtpDefault)
+                            System.Diagnostics.Process.Start("http://" + ftpWebsite + temp + fileExt);
+                        else if (Properties.Settings.Default.accountEnabled)
                             System.Diagnostics.Process.Start("http://i.imagehost.example/" + Properties.Settings.Default.ftpUsername + "/" + temp + fileExt);
                         else
                             System.Diagnostics.Process.Start("http://u.imagehost.example/" + temp + fileExt);
@@ -406,6 +410,10 @@ namespace Obvotia
 
 
 
+
+                // As in uploadImage, a custom FTP server's own link replaces any link copied above.
+                if (!Properties.Settings.Default.isFtpDefault && Properties.Settings.Default.copyLink)
+                    Clipboard.SetText("http://" + ftpWebsite + temp + fileExt);
 
                 // Unlike uploadImage, the sound here depends on the playSound setting. This method
                 // also has no progress bar to update.

@@ -27,6 +27,9 @@ namespace Obvotia.Tests
             Assert.True(File.Exists(hosts + "account/" + name));
             Assert.Equal("http://example.org/i/" + name, Clipboard.GetText());
 
+            Upload.captureDualScreen(makeFile("capture.png"), new NotifyIcon());
+            Assert.Equal("http://example.org/i/" + Upload.getFileName() + ".png", Clipboard.GetText());
+
             FtpTest.setDefault();
             Assert.True(Settings.Default.isFtpDefault);
         }
