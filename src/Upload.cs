@@ -54,7 +54,7 @@ namespace Obvotia
                 //Adds new item to the list
                 MyList.Add(temp + fileExt);
 
-                //Tries to save the list to the XML file; if the file cannot be written, the failure is ignored.
+                //Tries to save the list to the XML file; if the file cannot be written, the user is told.
                 try
                 {
                     // If the save fails, the new entry exists only in memory and is lost on the
@@ -62,7 +62,8 @@ namespace Obvotia
                     fileList.Save<List<string>>(tempPath + @"\settings.xml", MyList);
 
                 }
-                catch (Exception){
+                catch (Exception exc){
+                    MessageBox.Show("Couldn't save settings.xml, so this upload won't be in recent uploads: " + exc.Message);
                 }
             }
         }
@@ -110,8 +111,9 @@ namespace Obvotia
 
         public static bool checkFormat(string format)
         {
-            // The check is case-sensitive and needs the leading dot that Path.GetExtension keeps,
-            // so ".JPG" or "jpg" returns false.
+            // The check ignores case and needs the leading dot that Path.GetExtension keeps, so
+            // ".JPG" passes and "jpg" returns false.
+            format = format.ToLowerInvariant();
             if (format == ".jpeg" || format == ".jpg" || format == ".gif" || format == ".png" || format == ".apng" || format == ".tiff" || format == ".bmp" || format == ".pdf"
                 || format == ".xcf")
                 return true;

@@ -31,9 +31,9 @@ namespace Obvotia.Tests
         [Fact]
         public void checkFormatTakesOnlyTheListedExtensionsWithTheirDot()
         {
-            foreach (string ext in new[] { ".jpeg", ".jpg", ".gif", ".png", ".apng", ".tiff", ".bmp", ".pdf", ".xcf" })
+            foreach (string ext in new[] { ".jpeg", ".jpg", ".gif", ".png", ".apng", ".tiff", ".bmp", ".pdf", ".xcf", ".JPG" })
                 Assert.True(Upload.checkFormat(ext), ext);
-            foreach (string ext in new[] { ".JPG", "png", ".txt", "" })
+            foreach (string ext in new[] { "png", ".txt", "" })
                 Assert.False(Upload.checkFormat(ext), ext);
         }
 
