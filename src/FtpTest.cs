@@ -29,9 +29,8 @@ namespace Obvotia {
 				fs.Read(buffer, 0, buffer.Length);
 				fs.Close();
 
-				Stream requestStream = request.GetRequestStream();
-				requestStream.Write(buffer, 0, buffer.Length);
-				requestStream.Close();
+				using (Stream requestStream = request.GetRequestStream())
+					requestStream.Write(buffer, 0, buffer.Length);
 
 
 				// webLocation is joined with no separator, so it must end with a slash to form the

@@ -57,7 +57,8 @@ namespace Obvotia {
 			//-1:no repeat,0:always repeat
 			e.SetRepeat(0);
 			for (int i = 0, count = filePaths.Length; i < count; i++) {
-				e.AddFrame(Image.FromFile(filePaths[i]));
+				using (Image frame = Image.FromFile(filePaths[i]))
+					e.AddFrame(frame);
 			}
 			e.Finish();
 		}
@@ -73,12 +74,13 @@ namespace Obvotia {
 
 			MemoryStream tm = new MemoryStream();
 			BinaryReader tr = new BinaryReader(tm);
-			BinaryWriter tw = new BinaryWriter(
-				new FileStream(animatedGIF, FileMode.Create));
 
 			// The first image also supplies the 13 header bytes written next. At least one .jpg
-			// must exist, or index 0 throws.
-			Image.FromFile(sImageFiles[0]).Save(tm, ImageFormat.Gif);
+			// must exist, or index 0 throws before the output file is opened.
+			using (Image first = Image.FromFile(sImageFiles[0]))
+				first.Save(tm, ImageFormat.Gif);
+			BinaryWriter tw = new BinaryWriter(
+				new FileStream(animatedGIF, FileMode.Create));
 			Byte[] b = tm.ToArray();
 			b[0x0A] &= 0x78;
 			tw.Write(b, 0, 13);
@@ -91,7 +93,8 @@ namespace Obvotia {
 					// Truncating lets the stream be reused, so ToArray holds only the current
 					// frame.
 					tm.SetLength(0);
-					Image.FromFile(sImageFiles[i]).Save(tm, ImageFormat.Gif);
+					using (Image frame = Image.FromFile(sImageFiles[i]))
+						frame.Save(tm, ImageFormat.Gif);
 					b = tm.ToArray();
 					WriteGifImg(b, tw);
 				}

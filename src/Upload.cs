@@ -211,9 +211,8 @@ namespace Obvotia
                 request.UseBinary = true;
                 request.KeepAlive = true;
 
-                Stream requestStream = request.GetRequestStream();
-                requestStream.Write(fileContents, 0, fileContents.Length);
-                requestStream.Close();
+                using (Stream requestStream = request.GetRequestStream())
+                    requestStream.Write(fileContents, 0, fileContents.Length);
                 progBar.Value = 90;
                 // The FTP upload above has already finished by now, so the public image service is
                 // only an extra copy. A rejected format still leaves the file on the FTP host.
@@ -367,9 +366,8 @@ namespace Obvotia
                 request.UseBinary = true;
                 request.KeepAlive = true;
 
-                Stream requestStream = request.GetRequestStream();
-                requestStream.Write(fileContents, 0, fileContents.Length);
-                requestStream.Close();
+                using (Stream requestStream = request.GetRequestStream())
+                    requestStream.Write(fileContents, 0, fileContents.Length);
 
 
                 if (Properties.Settings.Default.imgurUpload)
