@@ -18,12 +18,12 @@ namespace Obvotia
         /// field, so a second upload started before the first finishes replaces the name the first
         /// one is still using.
         /// </summary>
-        private static string temp;
+        private static string fileName;
 
         /// <summary>
         /// Reloaded from settings.xml every time a name is generated.
         /// </summary>
-        private static List<string> MyList = null;
+        private static List<string> uploads = null;
         /// <summary>
         /// Includes the leading dot, as in ".png". It is set by rename.
         /// </summary>
@@ -43,23 +43,23 @@ namespace Obvotia
 
 
             //Loads the existing content into the list being declared above.
-            MyList = fileList.Load<List<string>>(tempPath+@"\settings.xml");
+            uploads = fileList.Load<List<string>>(tempPath+@"\settings.xml");
 
-            //This part of the code, when add the generated random number into the temporary string.
-            temp = randomDigits(16);
+            //This part of the code adds the generated random number into fileName.
+            fileName = randomDigits(16);
 
             // The name goes into the recent-uploads list only when an account is enabled. Without
             // one it is generated but not recorded.
             if (Properties.Settings.Default.accountEnabled){
                 //Adds new item to the list
-                MyList.Add(temp + fileExt);
+                uploads.Add(fileName + fileExt);
 
                 //Tries to save the list to the XML file; if the file cannot be written, the user is told.
                 try
                 {
                     // If the save fails, the new entry exists only in memory and is lost on the
                     // next load, because the list is read from the file again on every call.
-                    fileList.Save<List<string>>(tempPath + @"\settings.xml", MyList);
+                    fileList.Save<List<string>>(tempPath + @"\settings.xml", uploads);
 
                 }
                 catch (Exception exc){
@@ -106,7 +106,7 @@ namespace Obvotia
             getFileNo();
 
             //Copies image from location and store in the save folder.
-            System.IO.File.Copy(location, Properties.Settings.Default.saveFileLocation+temp+fileExt, true);
+            System.IO.File.Copy(location, Properties.Settings.Default.saveFileLocation+fileName+fileExt, true);
         }
 
         public static bool checkFormat(string format)
@@ -190,7 +190,7 @@ namespace Obvotia
                 rename(fileLocation);
 
                 //Creates an FTP request stored to the web request variable, setting it to store mode.
-                FtpWebRequest request = (FtpWebRequest)WebRequest.Create(ftpAddress + "/" + Path.GetFileName(Properties.Settings.Default.saveFileLocation + temp + fileExt));
+                FtpWebRequest request = (FtpWebRequest)WebRequest.Create(ftpAddress + "/" + Path.GetFileName(Properties.Settings.Default.saveFileLocation + fileName + fileExt));
                 request.Method = WebRequestMethods.Ftp.UploadFile;
 
                 //Sends username and password along with the file to be uploaded.
@@ -199,7 +199,7 @@ namespace Obvotia
                 //Reads file and retrieves file information
                 progBar.Value = 70;
                 // This reads the renamed copy in the save folder, not the file the user picked.
-                FileStream sourceStream = File.OpenRead(Properties.Settings.Default.saveFileLocation + temp + fileExt);
+                FileStream sourceStream = File.OpenRead(Properties.Settings.Default.saveFileLocation + fileName + fileExt);
                 byte[] fileContents = new byte[sourceStream.Length];
                 sourceStream.Read(fileContents, 0, fileContents.Length);
                 sourceStream.Close();
@@ -218,7 +218,7 @@ namespace Obvotia
                 // only an extra copy. A rejected format still leaves the file on the FTP host.
                 if (Properties.Settings.Default.imgurUpload){
                     if (checkFormat(fileExt)){
-                        string imgurLink = Imgur.uploadImgur(Properties.Settings.Default.saveFileLocation + temp + fileExt).ToString();
+                        string imgurLink = Imgur.uploadImgur(Properties.Settings.Default.saveFileLocation + fileName + fileExt).ToString();
 
                         if (Properties.Settings.Default.openBrowser)
                             System.Diagnostics.Process.Start(imgurLink);
@@ -236,19 +236,19 @@ namespace Obvotia
                     if (Properties.Settings.Default.openBrowser)
                     {
                         if (!Properties.Settings.Default.isFtpDefault)
-                            System.Diagnostics.Process.Start("http://" + ftpWebsite + temp + fileExt);
+                            System.Diagnostics.Process.Start("http://" + ftpWebsite + fileName + fileExt);
                         else if (Properties.Settings.Default.accountEnabled)
-                            System.Diagnostics.Process.Start("http://i.imagehost.example/" + Properties.Settings.Default.ftpUsername + "/" + temp + fileExt);
+                            System.Diagnostics.Process.Start("http://i.imagehost.example/" + Properties.Settings.Default.ftpUsername + "/" + fileName + fileExt);
                         else
-                            System.Diagnostics.Process.Start("http://u.imagehost.example/" + temp + fileExt);
+                            System.Diagnostics.Process.Start("http://u.imagehost.example/" + fileName + fileExt);
                     }
 
                     if (Properties.Settings.Default.copyLink)
                     {
                         if (Properties.Settings.Default.accountEnabled)
-                            Clipboard.SetText("http://i.imagehost.example/" + Properties.Settings.Default.ftpUsername + "/" + temp + fileExt);
+                            Clipboard.SetText("http://i.imagehost.example/" + Properties.Settings.Default.ftpUsername + "/" + fileName + fileExt);
                         else
-                            Clipboard.SetText("http://u.imagehost.example/" + temp + fileExt);
+                            Clipboard.SetText("http://u.imagehost.example/" + fileName + fileExt);
                     }
                 }
 
@@ -260,14 +260,14 @@ namespace Obvotia
                 // name, so it must end with a slash, as in "example.org/i/" giving
                 // "example.org/i/0123456789012345.png".
                 if (!Properties.Settings.Default.isFtpDefault && Properties.Settings.Default.copyLink)
-                    Clipboard.SetText("http://" + ftpWebsite + temp + fileExt);
+                    Clipboard.SetText("http://" + ftpWebsite + fileName + fileExt);
 
                 // In this method the sound always plays. captureDualScreen plays it only when
                 // playSound is set.
                 SoundPlayer snd = new SoundPlayer(appPath + @"\includes\notif2.wav");
                 snd.Play();
                 // The balloon shows the generated file name with its extension for up to 10000 ms.
-                notify.ShowBalloonTip(10000, "Uploaded!", temp + fileExt, ToolTipIcon.Info);
+                notify.ShowBalloonTip(10000, "Uploaded!", fileName + fileExt, ToolTipIcon.Info);
                 notify.Icon = new Icon(appPath + @"\includes\testUpload.ico");
 
                 //Notification balloon tip, which will be triggered upon completion of the upload process. Besides, a notify sound is played for aesthetic purpose.
@@ -283,7 +283,7 @@ namespace Obvotia
         /// </summary>
         public static string getFileName()
         {
-            return temp;
+            return fileName;
         }
 
         //The tray icon that the start hands on, for uploads that are given none, such as a GIF.
@@ -348,14 +348,14 @@ namespace Obvotia
                 rename(fileLocation);
 
                 //Creates an FTP request stored to the web request variable, setting it to store mode.
-                FtpWebRequest request = (FtpWebRequest)WebRequest.Create(ftpAddress + "/" + Path.GetFileName(Properties.Settings.Default.saveFileLocation + temp + fileExt));
+                FtpWebRequest request = (FtpWebRequest)WebRequest.Create(ftpAddress + "/" + Path.GetFileName(Properties.Settings.Default.saveFileLocation + fileName + fileExt));
                 request.Method = WebRequestMethods.Ftp.UploadFile;
 
                 //Sends username and password along with the file to be uploaded.
                 request.Credentials = new NetworkCredential(ftpUserName, ftpPassword);
 
                 //Reads file and retrieves file information
-                FileStream sourceStream = File.OpenRead(Properties.Settings.Default.saveFileLocation + temp + fileExt);
+                FileStream sourceStream = File.OpenRead(Properties.Settings.Default.saveFileLocation + fileName + fileExt);
                 byte[] fileContents = new byte[sourceStream.Length];
                 sourceStream.Read(fileContents, 0, fileContents.Length);
                 sourceStream.Close();
@@ -374,7 +374,7 @@ namespace Obvotia
                 {
                     if (checkFormat(fileExt))
                     {
-                        string imgurLink = Imgur.uploadImgur(Properties.Settings.Default.saveFileLocation + temp + fileExt).ToString();
+                        string imgurLink = Imgur.uploadImgur(Properties.Settings.Default.saveFileLocation + fileName + fileExt).ToString();
 
                         if (Properties.Settings.Default.openBrowser)
                             System.Diagnostics.Process.Start(imgurLink);
@@ -392,19 +392,19 @@ namespace Obvotia
                     if (Properties.Settings.Default.openBrowser)
                     {
                         if (!Properties.Settings.Default.isFtpDefault)
-                            System.Diagnostics.Process.Start("http://" + ftpWebsite + temp + fileExt);
+                            System.Diagnostics.Process.Start("http://" + ftpWebsite + fileName + fileExt);
                         else if (Properties.Settings.Default.accountEnabled)
-                            System.Diagnostics.Process.Start("http://i.imagehost.example/" + Properties.Settings.Default.ftpUsername + "/" + temp + fileExt);
+                            System.Diagnostics.Process.Start("http://i.imagehost.example/" + Properties.Settings.Default.ftpUsername + "/" + fileName + fileExt);
                         else
-                            System.Diagnostics.Process.Start("http://u.imagehost.example/" + temp + fileExt);
+                            System.Diagnostics.Process.Start("http://u.imagehost.example/" + fileName + fileExt);
                     }
 
                     if (Properties.Settings.Default.copyLink)
                     {
                         if (Properties.Settings.Default.accountEnabled)
-                            Clipboard.SetText("http://i.imagehost.example/" + Properties.Settings.Default.ftpUsername + "/" + temp + fileExt);
+                            Clipboard.SetText("http://i.imagehost.example/" + Properties.Settings.Default.ftpUsername + "/" + fileName + fileExt);
                         else
-                            Clipboard.SetText("http://u.imagehost.example/" + temp + fileExt);
+                            Clipboard.SetText("http://u.imagehost.example/" + fileName + fileExt);
                     }
                 }
 
@@ -413,7 +413,7 @@ namespace Obvotia
 
                 // As in uploadImage, a custom FTP server's own link replaces any link copied above.
                 if (!Properties.Settings.Default.isFtpDefault && Properties.Settings.Default.copyLink)
-                    Clipboard.SetText("http://" + ftpWebsite + temp + fileExt);
+                    Clipboard.SetText("http://" + ftpWebsite + fileName + fileExt);
 
                 // Unlike uploadImage, the sound here depends on the playSound setting. This method
                 // also has no progress bar to update.
@@ -422,7 +422,7 @@ namespace Obvotia
                     SoundPlayer snd = new SoundPlayer(appPath + @"\includes\notif2.wav");
                     snd.Play();
                 }
-                notify.ShowBalloonTip(10000, "Uploaded!", temp + fileExt, ToolTipIcon.Info);
+                notify.ShowBalloonTip(10000, "Uploaded!", fileName + fileExt, ToolTipIcon.Info);
                 notify.Icon = new Icon(appPath + @"\includes\testUpload.ico");
 
                 //Notification balloon tip, which will be triggered upon completion of the upload process. Besides, a notify sound is played for aesthetic purpose.
