@@ -73,7 +73,6 @@ namespace Obvotia {
 			Array.Sort(sImageFiles, StringComparer.InvariantCulture);
 
 			MemoryStream tm = new MemoryStream();
-			BinaryReader tr = new BinaryReader(tm);
 
 			// The first image also supplies the 13 header bytes written next. At least one .jpg
 			// must exist, or index 0 throws before the output file is opened.
